@@ -34,7 +34,7 @@ public static class Program
         new FireSyringe().OnEnter();
         Console.WriteLine($"FireSyringe: damage {FireSyringe.damageCoefficient}, fire duration {FireSyringe.baseFireDuration}, syringes {FireSyringe.projectileCount}");
         new FireMortar2().OnEnter();
-        Console.WriteLine($"FireMortar2: damage {FireMortar2.damageCoefficient}");
+        Console.WriteLine($"FireMortar2: damage {FireMortar2.damageCoefficient}, health cost {FireMortar2.healthCostFraction}");
         new FirePlantSonicBoom().OnEnter();
         Console.WriteLine($"FirePlantSonicBoom: damage {FirePlantSonicBoom.damageCoefficient}, heal per hit {FirePlantSonicBoom.healthFractionPerHit}, health cost {FirePlantSonicBoom.healthCostFraction}");
         var harvest = new TreebotFireFruitSeed();

@@ -114,6 +114,7 @@ namespace EntityStates.Treebot.Weapon
     public class FireMortar2
     {
         public static float damageCoefficient = 4.5f;
+        public static float healthCostFraction = 0.15f;
 
         public void OnEnter() => On.EntityStates.Treebot.Weapon.FireMortar2.Enter(this);
     }

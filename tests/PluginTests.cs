@@ -105,6 +105,7 @@ namespace RexTweaks.Tests
                 Assert.Equal(1.2f, Prefab<ProjectileHealOwnerOnDamageInflicted>("prefabs/projectiles/SyringeProjectileHealing").fractionOfDamage);
                 new FireMortar2().OnEnter();
                 Assert.Equal(18f, FireMortar2.damageCoefficient);
+                Assert.Equal(0.45f, FireMortar2.healthCostFraction);
                 new FirePlantSonicBoom().OnEnter();
                 Assert.Equal(16.5f, FirePlantSonicBoom.damageCoefficient);
                 Assert.Equal(0.21f, FirePlantSonicBoom.healthFractionPerHit);

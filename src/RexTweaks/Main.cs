@@ -269,8 +269,6 @@ namespace RexTweaks
             // need a restart.
             Resources.Load<GameObject>("prefabs/projectiles/TreebotMortarRain").GetComponent<ProjectileDotZone>().lifetime = DirectiveDrillDuration.Value;
 
-            // SeedBarrageHealthCost is only shown in the description; nothing here applies it to
-            // the skill.
             family.variants[1].skillDef.baseRechargeInterval = SeedBarrageCooldown.Value;
             family.variants[1].skillDef.baseMaxStock = SeedBarrageMaxStock.Value;
 
@@ -279,6 +277,7 @@ namespace RexTweaks
             On.EntityStates.Treebot.Weapon.FireMortar2.OnEnter += (orig, self) =>
             {
                 FireMortar2.damageCoefficient = SeedBarrageDamageCoefficient.Value;
+                FireMortar2.healthCostFraction = SeedBarrageHealthCost.Value;
                 orig(self);
             };
         }
