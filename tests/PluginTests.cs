@@ -148,12 +148,17 @@ namespace RexTweaks.Tests
         [Fact]
         public void SyvitecNerfsSyringeAndBrambleVolley() => InNewSession(() =>
         {
+            // Added before the plugin loads, these hooks run right around each state's own OnEnter
+            // and see the values it reads on the first cast.
+            float syringeDamage = 0, brambleHeal = 0;
+            On.EntityStates.Treebot.Weapon.FireSyringe.OnEnter += (orig, self) => { syringeDamage = FireSyringe.damageCoefficient; orig(self); };
+            On.EntityStates.Treebot.Weapon.FirePlantSonicBoom.OnEnter += (orig, self) => { brambleHeal = FirePlantSonicBoom.healthFractionPerHit; orig(self); };
             Load<Base>();
             Assert.Equal(0.5f, Prefab<ProjectileHealOwnerOnDamageInflicted>("prefabs/projectiles/SyringeProjectileHealing").fractionOfDamage);
             new FireSyringe().OnEnter();
             new FirePlantSonicBoom().OnEnter();
-            Assert.Equal(0.6f, FireSyringe.damageCoefficient);
-            Assert.Equal(0.03f, FirePlantSonicBoom.healthFractionPerHit);
+            Assert.Equal(0.6f, syringeDamage);
+            Assert.Equal(0.03f, brambleHeal);
         });
     }
 }

@@ -34,20 +34,20 @@ namespace Syvitec
             syringeB.GetComponent<RoR2.Projectile.ProjectileHealOwnerOnDamageInflicted>().fractionOfDamage = syringeHealFraction;
             On.EntityStates.Treebot.Weapon.FireSyringe.OnEnter += (orig, self) =>
             {
-                orig(self);
-                // Static field set after orig(self), so the first syringe fired still uses the
-                // previous coefficient; every later shot reads 0.6.
+                // Static field set before orig(self), where the state reads it, so every shot
+                // reads 0.6, the first one too.
                 EntityStates.Treebot.Weapon.FireSyringe.damageCoefficient = syringeDamageCoefficient;
+                orig(self);
             };
         }
         private void NerfBrambleVolley()
         {
             On.EntityStates.Treebot.Weapon.FirePlantSonicBoom.OnEnter += (orig, self) =>
             {
-                orig(self);
-                // Assigned after orig(self), so the first volley still uses the previous value;
-                // later ones heal 3% of health per hit.
+                // Assigned before orig(self), so every volley, the first one too, heals 3% of
+                // health per hit.
                 EntityStates.Treebot.Weapon.FirePlantSonicBoom.healthFractionPerHit = brambleHealFraction;
+                orig(self);
             };
         }
     }
