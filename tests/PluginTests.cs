@@ -136,6 +136,16 @@ namespace RexTweaks.Tests
         });
 
         [Fact]
+        public void LogWritesThroughThePluginsSource() => InNewSession(() =>
+        {
+            var console = new StringWriter();
+            Console.SetOut(console);
+            Load<Main>();
+            The.Log.LogInfo("loaded");
+            Assert.Contains("[Info:VELREZORexTweaks] loaded", console.ToString());
+        });
+
+        [Fact]
         public void MissingBodyLeavesTheSkillFamiliesUnset()
         {
             Assert.Null(Main.GetBodyObject("NoSuchBody"));

@@ -82,6 +82,8 @@ namespace RexTweaks
         // awake
 		public void Awake()
         {
+            The.Log.Init(Logger);
+
             // Bind Configs
             DirectiveInjectDamageCoefficient = Config.Bind("1. M1 Changes",
                 "DIRECTIVE: Inject Damage Coefficient",
