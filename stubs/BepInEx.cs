@@ -69,10 +69,11 @@ namespace BepInEx.Configuration
             string section = "";
             foreach (string line in File.ReadAllLines(path).Select(l => l.Trim()))
             {
+                int equals = line.IndexOf('=');
                 if (line.StartsWith("[") && line.EndsWith("]"))
                     section = line.Substring(1, line.Length - 2);
-                else if (!line.StartsWith("#") && line.Contains("="))
-                    saved[section + "\n" + line.Substring(0, line.IndexOf('=')).Trim()] = line.Substring(line.IndexOf('=') + 1).Trim();
+                else if (!line.StartsWith("#") && equals >= 0)
+                    saved[section + "\n" + line.Substring(0, equals).Trim()] = line.Substring(equals + 1).Trim();
             }
         }
 
