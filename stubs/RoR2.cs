@@ -37,9 +37,9 @@ namespace RoR2
             var body = new GameObject();
             var skills = body.AddComponent<SkillLocator>();
             skills.primary = Skill(0f);          // DIRECTIVE: Inject
-            skills.secondary = Skill(6f, 0.5f);  // DIRECTIVE: Drill, Seed Barrage
+            skills.secondary = Skill(0.5f, 6f);  // Seed Barrage, DIRECTIVE: Drill
             skills.utility = Skill(5f, 5f);      // DIRECTIVE: Disperse, Bramble Volley
-            skills.special = Skill(6f, 12f);     // DIRECTIVE: Harvest, Tangling Growth
+            skills.special = Skill(12f, 6f);     // Tangling Growth, DIRECTIVE: Harvest
 
             var syringe = new GameObject();
             syringe.AddComponent<ProjectileHealOwnerOnDamageInflicted>().fractionOfDamage = 0.6f;

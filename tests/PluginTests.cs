@@ -88,12 +88,12 @@ namespace RexTweaks.Tests
             {
                 Load<Main>();
                 SkillLocator skills = Prefab<SkillLocator>("prefabs/characterbodies/TreebotBody");
-                AssertVariant(skills.secondary, 0, 13.5f, 3);
-                AssertVariant(skills.secondary, 1, 2.25f, 3);
+                AssertVariant(skills.secondary, 0, 2.25f, 3);
+                AssertVariant(skills.secondary, 1, 13.5f, 3);
                 AssertVariant(skills.utility, 0, 12f, 6);
                 AssertVariant(skills.utility, 1, 15f, 3);
-                AssertVariant(skills.special, 0, 18f, 3);
-                AssertVariant(skills.special, 1, 36f, 3);
+                AssertVariant(skills.special, 0, 36f, 3);
+                AssertVariant(skills.special, 1, 18f, 3);
                 var zone = Prefab<ProjectileDotZone>("prefabs/projectiles/TreebotMortarRain");
                 Assert.Equal(3f / 4.5f, zone.damageCoefficient);
                 Assert.Equal(9f, zone.lifetime);

@@ -254,8 +254,7 @@ namespace RexTweaks
         }
 
         /// <summary>
-        /// Variant 0 is taken as DIRECTIVE: Drill and variant 1 as Seed Barrage; the indices depend
-        /// on the family's order.
+        /// Variant 0 is Seed Barrage and variant 1 DIRECTIVE: Drill, as the description tokens take them.
         /// </summary>
         private void M2Changes(SkillFamily family)
         {
@@ -264,15 +263,15 @@ namespace RexTweaks
             // not match.
             Resources.Load<GameObject>("prefabs/projectiles/TreebotMortarRain").GetComponent<ProjectileDotZone>().damageCoefficient = DirectiveDrillDamageCoefficient.Value /4.5f;
 
-            family.variants[0].skillDef.baseRechargeInterval = DirectiveDrillCooldown.Value;
-            family.variants[0].skillDef.baseMaxStock = DirectiveDrillMaxStock.Value;
+            family.variants[1].skillDef.baseRechargeInterval = DirectiveDrillCooldown.Value;
+            family.variants[1].skillDef.baseMaxStock = DirectiveDrillMaxStock.Value;
 
             // Lifetime is set on the shared prefab once at load, not per cast; later config edits
             // need a restart.
             Resources.Load<GameObject>("prefabs/projectiles/TreebotMortarRain").GetComponent<ProjectileDotZone>().lifetime = DirectiveDrillDuration.Value;
 
-            family.variants[1].skillDef.baseRechargeInterval = SeedBarrageCooldown.Value;
-            family.variants[1].skillDef.baseMaxStock = SeedBarrageMaxStock.Value;
+            family.variants[0].skillDef.baseRechargeInterval = SeedBarrageCooldown.Value;
+            family.variants[0].skillDef.baseMaxStock = SeedBarrageMaxStock.Value;
 
             // Hooks add up: each call of this method would attach another handler, so it must run
             // only once per session.
@@ -306,13 +305,13 @@ namespace RexTweaks
         }
 
         /// <summary>
-        /// Variant 0 receives the Harvest cooldown and stock, and variant 1 the Tangling Growth
+        /// Variant 1 receives the Harvest cooldown and stock, and variant 0 the Tangling Growth
         /// values; the hooks below target those two states.
         /// </summary>
         private void SpecialChanges(SkillFamily family)
         {
-            family.variants[0].skillDef.baseRechargeInterval = DirectiveHarvestCooldown.Value;
-            family.variants[0].skillDef.baseMaxStock = DirectiveHarvestMaxStock.Value;
+            family.variants[1].skillDef.baseRechargeInterval = DirectiveHarvestCooldown.Value;
+            family.variants[1].skillDef.baseMaxStock = DirectiveHarvestMaxStock.Value;
 
             On.EntityStates.Treebot.TreebotFireFruitSeed.OnEnter += (orig, self) =>
             {
@@ -325,8 +324,8 @@ namespace RexTweaks
                 orig(self);
             };
 
-            family.variants[1].skillDef.baseRechargeInterval = TanglingGrowthCooldown.Value;
-            family.variants[1].skillDef.baseMaxStock = TanglingGrowthMaxStock.Value;
+            family.variants[0].skillDef.baseRechargeInterval = TanglingGrowthCooldown.Value;
+            family.variants[0].skillDef.baseMaxStock = TanglingGrowthMaxStock.Value;
 
             On.EntityStates.Treebot.TreebotFlower.TreebotFlower2Projectile.OnEnter += (orig, self) =>
             {
