@@ -23,6 +23,7 @@ namespace UnityEngine
     public class GameObject : Object
     {
         private readonly List<Component> components = new List<Component>();
+        internal static int constructing;
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
@@ -31,7 +32,10 @@ namespace UnityEngine
         /// <summary>Adds a new component of the type and runs its Awake, as the engine does.</summary>
         public Component AddComponent(Type type)
         {
-            var component = (Component)Activator.CreateInstance(type);
+            Component component;
+            constructing++;
+            try { component = (Component)Activator.CreateInstance(type); }
+            finally { constructing--; }
             components.Add(component);
             type.GetMethod("Awake", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(component, null);
             return component;
@@ -42,7 +46,13 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, Object> assets = RoR2.GameAssets.Create();
 
-        /// <summary>The game's asset at the path, the same one at every call, or null where the game has none.</summary>
-        public static T Load<T>(string path) where T : Object => assets.TryGetValue(path, out Object asset) ? asset as T : null;
+        /// <summary>The game's asset at the path, the same one at every call, or null where the game has none.
+        /// Like the engine, it refuses to load while a component is being constructed.</summary>
+        public static T Load<T>(string path) where T : Object
+        {
+            if (GameObject.constructing > 0)
+                throw new InvalidOperationException("Load is not allowed to be called from a MonoBehaviour constructor or field initializer; call it in Awake");
+            return assets.TryGetValue(path, out Object asset) ? asset as T : null;
+        }
     }
 }

@@ -13,6 +13,7 @@ namespace Syvitec
         {
             GameObject rex = Resources.Load<GameObject>("prefabs/characterbodies/TreebotBody");
             SkillLocator loc = rex.GetComponent<SkillLocator>();
+            syringeB = Resources.Load<GameObject>("prefabs/projectiles/SyringeProjectileHealing");
             // These skill families are read but never used here.
             var primarySF = loc.primary.skillFamily;
             var secondarySF = loc.secondary.skillFamily;
@@ -22,7 +23,7 @@ namespace Syvitec
             NerfBrambleVolley();
         }
 
-        private GameObject syringeB = Resources.Load<GameObject>("prefabs/projectiles/SyringeProjectileHealing");
+        private GameObject syringeB;
         private float syringeDamageCoefficient = 0.6f;
         private float syringeHealFraction = 0.5f;
         private float brambleHealFraction = 0.03f;
