@@ -13,7 +13,7 @@ namespace Syvitec
         {
             GameObject rex = Resources.Load<GameObject>("prefabs/characterbodies/TreebotBody");
             SkillLocator loc = rex.GetComponent<SkillLocator>();
-            syringeB = Resources.Load<GameObject>("prefabs/projectiles/SyringeProjectileHealing");
+            syringePrefab = Resources.Load<GameObject>("prefabs/projectiles/SyringeProjectileHealing");
             // These skill families are read but never used here.
             var primarySF = loc.primary.skillFamily;
             var secondarySF = loc.secondary.skillFamily;
@@ -23,7 +23,7 @@ namespace Syvitec
             NerfBrambleVolley();
         }
 
-        private GameObject syringeB;
+        private GameObject syringePrefab;
         private float syringeDamageCoefficient = 0.6f;
         private float syringeHealFraction = 0.5f;
         private float brambleHealFraction = 0.03f;
@@ -32,7 +32,7 @@ namespace Syvitec
         {
             // Edits the shared prefab, so every healing syringe spawned afterwards heals for half
             // the damage it deals.
-            syringeB.GetComponent<RoR2.Projectile.ProjectileHealOwnerOnDamageInflicted>().fractionOfDamage = syringeHealFraction;
+            syringePrefab.GetComponent<RoR2.Projectile.ProjectileHealOwnerOnDamageInflicted>().fractionOfDamage = syringeHealFraction;
             On.EntityStates.Treebot.Weapon.FireSyringe.OnEnter += (orig, self) =>
             {
                 // Static field set before orig(self), where the state reads it, so every shot
