@@ -9,8 +9,7 @@ namespace The
     internal static class Log
     {
         /// <summary>
-        /// The value assigned at Awake replaces the hooked values each time a skill state is
-        /// entered.
+        /// The plugin's log source, set by Init.
         /// </summary>
         internal static ManualLogSource _logSource;
 
